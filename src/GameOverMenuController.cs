@@ -8,13 +8,17 @@ public class GameOverMenuController : MonoBehaviour {
 	public Text currentScore;
 	public Text bestScore;
 
+	private bool isLeaving;
+
 	/// <summary>
-	/// isGameOver blocks repeat taps while the transition runs.
+	/// isLeaving blocks repeat taps while the transition runs.
 	/// </summary>
 	public virtual void RestartLevel () {
 		LevelController lc = FindObjectOfType<LevelController> ();
-		if (lc.isGameOver)
+		if (isLeaving)
 			return;
+
+		isLeaving = true;
 
 		lc.isGameOver = true;
 
@@ -43,8 +47,10 @@ public class GameOverMenuController : MonoBehaviour {
 
 	public virtual void GoToMainMenu (string fromScreen = "GameOver") {
 		LevelController lc = FindObjectOfType<LevelController> ();
-		if (lc.isGameOver)
+		if (isLeaving)
 			return;
+
+		isLeaving = true;
 
 		lc.isGameOver = true;
 

@@ -43,13 +43,15 @@ public class SinkNode : MonoBehaviour
 	private static float prevMinSliderValue = 1f ; 
 
 	/// <summary>
-	/// Static, so only the first sink to run dry starts game over.
+	/// Static, so only the first sink to run dry starts game over. Each sink clears it in Start, so a
+	/// new level can end again; no sink starts once a game is over.
 	/// </summary>
 	private static bool gameOver = false ; 
 
     // Use this for initialization
     void Start ( )
     {
+    	gameOver = false ; 
     	node = GetComponent < Node > ( ) ;
 		levelController = FindObjectOfType < LevelController > ( ) ;
 
