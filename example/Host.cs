@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using MoreMountains.NiceVibrations;
 using UnityEngine;
@@ -26,8 +28,9 @@ public class Host
         EngineHost.RegisterScene("Gameplay", Scenes.Gameplay);
     }
 
-    /// <summary>A new game with its PlayerPrefs, screenshots and remote settings in dataPath; the log also goes to echo.</summary>
-    public Host(string dataPath, int seed = 1, TextWriter echo = null)
+    /// <summary>A new launch of the game with its PlayerPrefs, screenshots and remote settings in dataPath, on a screen of that size
+    /// and density; the log also goes to echo.</summary>
+    public Host(string dataPath, int seed = 1, TextWriter echo = null, int width = 1280, int height = 720, float dpi = 320)
     {
         EngineHost.LogSink = line =>
         {
@@ -36,7 +39,24 @@ public class Host
         };
         EngineHost.FrameTime = 1f / FramesPerSecond;
         MMVibrationManager.SDKVersion = 28;
+        EngineHost.SetScreen(width, height, dpi);
+        ResetStatics(typeof(LevelController).Assembly);
         EngineHost.Reset(dataPath, seed);
+        Frames(1);
+    }
+
+    private static Dictionary<FieldInfo, object> initialStatics;
+
+    /// <summary>The game's static fields back to the values they had at the first launch, as each run of the app
+    /// starts with them; lists are copied, so none is shared between runs.</summary>
+    private static void ResetStatics(Assembly game)
+    {
+        object Copy(object value) => value is IList list && value.GetType().IsGenericType ? Activator.CreateInstance(value.GetType(), list) : value;
+        initialStatics ??= game.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly)
+            .ToDictionary(f => f, f => Copy(f.GetValue(null)));
+        foreach (var (field, value) in initialStatics) field.SetValue(null, Copy(value));
     }
 
     public void Run(TextReader input, TextWriter output)

@@ -27,6 +27,7 @@ namespace GooglePlayGames
 
         public static PlayGamesPlatform Instance { get; private set; }
         public static bool DebugLogEnabled { get; set; }
+        internal static void Reset() => Instance = null;
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {

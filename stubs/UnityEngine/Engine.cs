@@ -56,14 +56,21 @@ namespace UnityEngine
             Screen.current = width > height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
         }
 
-        /// <summary>A new game: engine state back to its defaults, a PlayerPrefs folder, a seed, then scene 0.
-        /// Objects kept by DontDestroyOnLoad stay, as they would across scene loads.</summary>
+        /// <summary>A fresh launch: every object of an earlier run dropped without callbacks, services signed out,
+        /// clocks, time scale and volume at their defaults, a PlayerPrefs folder and a seed; then scene 0 loads.</summary>
         public static void Reset(string dataPath, int seed)
         {
+            foreach (var go in objects) go.destroyed = true;
+            objects.Clear();
+            coroutines.Clear();
+            toDestroy.Clear();
             DG.Tweening.DOTween.KillAll();
+            RemoteSettings.Reset();
+            Social.Reset();
+            GooglePlayGames.PlayGamesPlatform.Reset();
+            Time.time = Time.realtimeSinceStartup = 0f;
             Time.timeScale = 1f;
             AudioListener.volume = 1f;
-            SetScreen(1280, 720, 320);
             DataPath = dataPath;
             Random.InitState(seed);
             QuitRequested = false;

@@ -54,6 +54,8 @@ namespace UnityEngine
         public static event UpdatedEventHandler Updated;
         private static Dictionary<string, string> values = new Dictionary<string, string>();
 
+        internal static void Reset() => Updated = null;
+
         public static float GetFloat(string key, float defaultValue = 0f) =>
             values.TryGetValue(key, out var s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
 
@@ -76,6 +78,7 @@ namespace UnityEngine
     public static class Social
     {
         public static ISocialPlatform Active { get; set; } = new NoPlatform();
+        internal static void Reset() => Active = new NoPlatform();
         public static ILocalUser localUser => Active.localUser;
         public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) =>
