@@ -72,7 +72,7 @@ public class GameOverTests : GameTest
         PlayUntilGameOver();
         Assert.Equal(("0", best.ToString()), (Menu.currentScore.text, Menu.bestScore.text));
 
-        Host = new Host(Data);
+        Launch();
         Assert.Equal(best, PlayerPrefs.GetInt("BestScore"));
     }
 

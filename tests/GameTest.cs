@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -14,15 +15,21 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly string Data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-    protected Host Host;
+    private readonly List<Host> launches = new List<Host>();
+    protected Host Host => launches.Last();
 
-    protected GameTest() { Host = new Host(Data); }
+    protected GameTest() => Launch();
+
+    /// <summary>Starts the program again, by default on the same data folder.</summary>
+    protected void Launch(string data = null, int width = 1280, int height = 720, float dpi = 320) =>
+        launches.Add(new Host(data ?? Data, width: width, height: height, dpi: dpi));
 
     public void Dispose()
     {
-        var exceptions = Host.Log.Where(line => line.StartsWith("exception:")).ToList();
+        var exceptions = launches.SelectMany(h => h.Log).Where(line => line.StartsWith("exception:")).ToList();
         Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-        if (Directory.Exists(Data)) Directory.Delete(Data, true);
+        foreach (var folder in new[] { Data, Data + "-tablet" })
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
     protected void Run(params string[] commands)

@@ -15,14 +15,13 @@ public class MenuTests : GameTest
         Assert.Equal((1280, 720), (Screen.width, Screen.height));
         Assert.Equal(0f, AudioListener.volume);
 
-        Host = new Host(Data);
+        Launch();
         Assert.Equal((1280, 720, 0f), (Screen.width, Screen.height, AudioListener.volume));
         Run("press Audio");
         Assert.Equal(1f, AudioListener.volume);
 
-        Host = new Host(Data + "-tablet", width: 2560, height: 1600, dpi: 160);
+        Launch(Data + "-tablet", 2560, 1600, 160);
         Assert.Equal((2560, 1600), (Screen.width, Screen.height));
-        System.IO.Directory.Delete(Data + "-tablet", true);
     }
 
     [Fact]

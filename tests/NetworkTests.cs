@@ -20,7 +20,7 @@ public class NetworkTests : GameTest
         Link(c, a);
         Assert.Equal(new[] { 2, 2, 1 }, new[] { a.value, b.value, c.value });
         Assert.Equal(4, All<Edge>().Length);
-        Assert.True(Logged("[audio] Attach link"));
+        Assert.True(Logged("[audio] New node") && Logged("[audio] Attach link"));
     }
 
     [Fact]
@@ -99,7 +99,7 @@ public class NetworkTests : GameTest
         Run("wait 0.5");
         Assert.True(sink == null);
         Assert.Equal("2", Level.scoreText.text);
-        Assert.True(Logged("[audio] Sink complete"));
+        Assert.True(Logged("[audio] Sink complete") && Logged("[audio] Node removal"));
     }
 
     [Fact]
