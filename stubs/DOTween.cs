@@ -22,7 +22,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, InOutSine, InCubic, InExpo, OutExpo, InBack, OutBack }
+    public enum Ease { Linear, OutQuad, InOutSine, InCubic, InExpo, OutExpo, InBack, OutBack }
 
     public enum LoopType { Restart, Yoyo }
 

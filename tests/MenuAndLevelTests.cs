@@ -56,9 +56,9 @@ public class MenuAndLevelTests : GameTest
         RunTo(14.9f);
         var white = Camera.main.backgroundColor;
         RunTo(15.1f);
-        Assert.NotEqual(white.ToString(), Camera.main.backgroundColor.ToString());
+        Assert.NotEqual(white, Camera.main.backgroundColor);
         Run("wait 0.5");
-        Assert.Equal(white.ToString(), Camera.main.backgroundColor.ToString());
+        Assert.Equal(white, Camera.main.backgroundColor);
     }
 
     [Fact]

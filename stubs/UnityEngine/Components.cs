@@ -85,7 +85,6 @@ namespace UnityEngine
         public Color endColor = Color.white;
         public float widthMultiplier = 1f;
 
-        public int positionCount => positions.Length;
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
         public Vector3 GetPosition(int index) => positions[index];
 
@@ -122,19 +121,17 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public float time;
-        public bool isPlaying { get; private set; }
 
         private static void Log(AudioClip clip) =>
             EngineHost.Log("[audio] " + clip?.name + (AudioListener.volume <= 0f ? " (muted)" : ""));
 
         public void Play()
         {
-            isPlaying = true;
             time = 0;
             Log(clip);
         }
 
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
         public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) => Log(oneShot);
     }
 

@@ -220,7 +220,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -232,7 +232,7 @@ namespace UnityEngine
         public static bool GetButtonDown(string buttonName) => buttonName == "Cancel" && GetKeyDown(KeyCode.Escape);
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3 }
 
     public static class SleepTimeout
     {
@@ -258,8 +258,7 @@ namespace UnityEngine
             set
             {
                 current = value;
-                bool portrait = value == ScreenOrientation.Portrait || value == ScreenOrientation.PortraitUpsideDown;
-                if (portrait == width > height) (width, height) = (height, width);
+                if ((value == ScreenOrientation.Portrait) == width > height) (width, height) = (height, width);
             }
         }
     }

@@ -14,7 +14,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         private float _fillAmount = 1f;
-        public Sprite sprite;
 
         /// <summary>Clamped to 0..1.</summary>
         public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
@@ -27,7 +26,7 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : Behaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ConstantPhysicalSize }
 
         public ScaleMode uiScaleMode;
     }
