@@ -93,12 +93,12 @@ public static class Scenes
         return t;
     }
 
-    private static GameObject UiButton(GameObject parent, string name, Action click)
+    private static Button UiButton(GameObject parent, string name, Action click = null)
     {
-        var go = Child(parent, name);
-        Add<Image>(go);
-        Buttons.Add(new Button { name = name, owner = go, click = click });
-        return go;
+        var button = new Button { name = name, owner = Child(parent, name), click = click };
+        Add<Image>(button.owner);
+        Buttons.Add(button);
+        return button;
     }
 
     private static GameObject Camera()
@@ -180,15 +180,14 @@ public static class Scenes
         Add<RotateImage>(menu.colorsImage.gameObject);
         UiText(menuGroup, "Title", "Connect the charges");
 
-        var start = UiButton(menuGroup, "Start", null);
-        var startColour = Add<ImageColorTween>(start, t => t.target = start.GetComponent<Image>());
-        var startPunch = Add<ButtonAnimations>(start);
-        var startButton = Buttons[Buttons.Count - 1];
-        startButton.hoverIn = startColour.OnHoverIn;
-        startButton.hoverOut = startColour.OnHoverOut;
-        startButton.click = () =>
+        var start = UiButton(menuGroup, "Start");
+        var colour = Add<ImageColorTween>(start.owner, t => t.target = start.owner.GetComponent<Image>());
+        var punch = Add<ButtonAnimations>(start.owner);
+        start.hoverIn = colour.OnHoverIn;
+        start.hoverOut = colour.OnHoverOut;
+        start.click = () =>
         {
-            startPunch.PunchScale();
+            punch.PunchScale();
             bloom.BloomFadeOut();
             menu.StartGame();
         };
@@ -197,37 +196,36 @@ public static class Scenes
         UiButton(menuGroup, "Privacy policy", () => link.OpenURL("https://example.org/privacy"));
         UiButton(menuGroup, "Exit", exit.Quit);
 
-        var orientation = Child(menuGroup, "Orientation");
-        var toggle = Add<Toggle>(orientation);
-        var persistentToggle = Add<PersistentToggle>(orientation, p =>
+        var orientation = UiButton(menuGroup, "Orientation");
+        var toggle = Add<Toggle>(orientation.owner);
+        var persistentToggle = Add<PersistentToggle>(orientation.owner, p =>
         {
-            p.graphicMain = UiImage(orientation, "Portrait icon", uiColor);
-            p.graphic = UiImage(orientation, "Landscape icon", uiColor);
+            p.graphicMain = UiImage(orientation.owner, "Portrait icon", uiColor);
+            p.graphic = UiImage(orientation.owner, "Landscape icon", uiColor);
             p.getInitialStateObject = config;
             p.getInitialStateMethod = nameof(GameConfigurationController.IsOrientationLandscape);
         });
-        Buttons.Add(new Button
+        orientation.click = () =>
         {
-            name = "Orientation", owner = orientation, click = () =>
-            {
-                toggle.isOn = !toggle.isOn;
-                persistentToggle.OnToggle(toggle.isOn);
-                config.SetOrientationLandscape(toggle.isOn);
-            }
-        });
+            toggle.isOn = !toggle.isOn;
+            persistentToggle.OnToggle(toggle.isOn);
+            config.SetOrientationLandscape(toggle.isOn);
+        };
 
-        var audio = Child(menuGroup, "Audio");
-        var slider = Add<PersistentToggleSlider>(audio, s =>
+        var audio = UiButton(menuGroup, "Audio");
+        var slider = Add<PersistentToggleSlider>(audio.owner, s =>
         {
-            s.toggleGraphic = UiImage(audio, "Knob", uiColor);
-            s._LeftGraphic = UiImage(audio, "On", uiColor);
-            s._RightGrapic = UiImage(audio, "Off", uiColor);
+            s.toggleGraphic = UiImage(audio.owner, "Knob", uiColor);
+            s._LeftGraphic = UiImage(audio.owner, "On", uiColor);
+            s._RightGrapic = UiImage(audio.owner, "Off", uiColor);
             s._ActiveColor = new Color(0.2f, 0.7f, 0.4f);
             s._HoverColor = Color.gray;
             s.getInitialStateObject = config;
             s.getInitialStateMethod = nameof(GameConfigurationController.IsAudioOn);
         });
-        Buttons.Add(new Button { name = "Audio", owner = audio, click = slider.OnToggle, hoverIn = slider.OnHoverIn, hoverOut = slider.OnHoverOut });
+        audio.click = slider.OnToggle;
+        audio.hoverIn = slider.OnHoverIn;
+        audio.hoverOut = slider.OnHoverOut;
 
         // One panel for touch screens, one for the mouse; the markers say which this device shows.
         var touchMarker = Child(canvas, "Touch marker");
@@ -405,18 +403,19 @@ public static class Scenes
         gameOverMenuController.bestScore = UiText(gameOverMenu, "Best score", "0");
         UiButton(gameOverMenu, "Restart", gameOverMenuController.RestartLevel);
         UiButton(gameOverMenu, "Main menu", () => gameOverMenuController.GoToMainMenu());
-        var leaderboards = Add<LeaderboardsButton>(UiButton(gameOverMenu, "Leaderboards", null));
-        Buttons[Buttons.Count - 1].click = leaderboards.ShowLeaderboards;
-        var share = Add<ScreenshotButton>(UiButton(gameOverMenu, "Share", null));
-        Buttons[Buttons.Count - 1].click = share.HandleShareRequested;
+        var leaderboards = UiButton(gameOverMenu, "Leaderboards");
+        leaderboards.click = Add<LeaderboardsButton>(leaderboards.owner).ShowLeaderboards;
+        var share = UiButton(gameOverMenu, "Share");
+        share.click = Add<ScreenshotButton>(share.owner).HandleShareRequested;
         gameOverMenu.SetActive(false);
         Activate();
     }
 
     private static void SpeedToggle(GameObject canvas, string name, Action<bool> call)
     {
-        var toggle = Add<Toggle>(UiButton(canvas, name, null));
-        Buttons[Buttons.Count - 1].click = () =>
+        var button = UiButton(canvas, name);
+        var toggle = Add<Toggle>(button.owner);
+        button.click = () =>
         {
             toggle.isOn = !toggle.isOn;
             call(toggle.isOn);
