@@ -22,19 +22,9 @@ public static class Scenes
     public static readonly List<Button> Buttons = new List<Button>();
     private static readonly List<GameObject> roots = new List<GameObject>();
 
-    /// <summary>An asset shared by both scenes' cameras, as a profile is.</summary>
-    private static readonly PostProcessingProfile bloomProfile = MakeProfile();
-
     private static readonly Color almostWhite = new Color(0.96f, 0.96f, 0.95f);
     private static readonly Color lineColor = new Color(0.2f, 0.2f, 0.25f);
     private static readonly Color uiColor = new Color(0.3f, 0.3f, 0.35f);
-
-    private static PostProcessingProfile MakeProfile()
-    {
-        var profile = new PostProcessingProfile { name = "Bloom" };
-        profile.bloom.settings = new BloomModel.Settings { bloom = new BloomModel.BloomSettings { intensity = 1.2f } };
-        return profile;
-    }
 
     private static GameObject Root(string name)
     {
@@ -44,11 +34,10 @@ public static class Scenes
         return go;
     }
 
-    private static GameObject Child(GameObject parent, string name, float x = 0, float y = 0, float scale = 1)
+    private static GameObject Child(GameObject parent, string name, float scale = 1)
     {
         var go = new GameObject(name);
         go.transform.parent = parent.transform;
-        go.transform.localPosition = new Vector3(x, y, 0);
         go.transform.localScale = Vector3.one * scale;
         return go;
     }
@@ -73,7 +62,7 @@ public static class Scenes
 
     private static SpriteRenderer SpriteChild(GameObject parent, string name, float scale = 1)
     {
-        var sprite = Add<SpriteRenderer>(Child(parent, name, scale: scale));
+        var sprite = Add<SpriteRenderer>(Child(parent, name, scale));
         sprite.sprite = Art(name);
         return sprite;
     }
@@ -107,7 +96,10 @@ public static class Scenes
         camera.transform.position = new Vector3(0, 0, -10);
         Add<Camera>(camera, c => c.backgroundColor = almostWhite);
         Add<AudioListener>(camera);
-        Add<PostProcessingBehaviour>(camera, p => p.profile = bloomProfile);
+        // The scene's post-processing profile asset, with its bloom.
+        var profile = new PostProcessingProfile { name = "Bloom" };
+        profile.bloom.settings = new BloomModel.Settings { bloom = new BloomModel.BloomSettings { intensity = 1.2f } };
+        Add<PostProcessingBehaviour>(camera, p => p.profile = profile);
         Add<BloomController>(camera);
         return camera;
     }
