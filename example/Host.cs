@@ -28,8 +28,8 @@ public class Host
         EngineHost.RegisterScene("Gameplay", Scenes.Gameplay);
     }
 
-    /// <summary>A new launch of the game with its PlayerPrefs, screenshots and remote settings in dataPath, on a screen of that size
-    /// and density; the log also goes to echo.</summary>
+    /// <summary>A new launch of the game with its PlayerPrefs, screenshots and remote settings in dataPath, on a
+    /// screen of that size and density; the log also goes to echo.</summary>
     public Host(string dataPath, int seed = 1, TextWriter echo = null, int width = 1280, int height = 720, float dpi = 320)
     {
         EngineHost.LogSink = line =>
@@ -51,7 +51,8 @@ public class Host
     /// starts with them; lists are copied, so none is shared between runs.</summary>
     private static void ResetStatics(Assembly game)
     {
-        object Copy(object value) => value is IList list && value.GetType().IsGenericType ? Activator.CreateInstance(value.GetType(), list) : value;
+        object Copy(object value) =>
+            value is IList list && value.GetType().IsGenericType ? Activator.CreateInstance(value.GetType(), list) : value;
         initialStatics ??= game.GetTypes().Where(t => !t.IsGenericTypeDefinition)
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             .Where(f => !f.IsLiteral && !f.IsInitOnly)
