@@ -26,6 +26,7 @@ public class AchievementManager : MonoBehaviour
     private void OnDisable()
     {
         GameEvents.OnGameOverCompleted -= HandleGameOver;
+        GameEvents.OnScoreIncreased -= HandleScoreIncreased;
         
         if (ConnectionManager.OnConnected != null)
         {
@@ -51,7 +52,9 @@ public class AchievementManager : MonoBehaviour
             }
             else
             {
-                // Defers reporting until a connection is established, using the stored score.
+                // Defers reporting until a connection is established, using the stored score; one
+                // subscription however many game overs come first.
+                ConnectionManager.OnConnected -= HandleConnected;
                 ConnectionManager.OnConnected += HandleConnected;
             }
         });
@@ -59,6 +62,7 @@ public class AchievementManager : MonoBehaviour
 
     private void HandleConnected()
     {
+        ConnectionManager.OnConnected -= HandleConnected;
         HandleFinalScoreRegistered(_score);
     }
 
