@@ -92,7 +92,7 @@ public class LevelController : MonoBehaviour
         this.sourceSpawnTimeout = RemoteSettings.GetFloat("sourceSpawnTimeout", this._defaultSourceSpawnTimeout);
         this.minSpawnDistanceToOthers = RemoteSettings.GetFloat("minSpawnDistanceToOthers", this._defaultMinSpawnDistanceToOthers);
         this.zoomOutSpeed = RemoteSettings.GetFloat("zoomOutSpeed", this._defaultZoomOutSpeed);
-        this.maxCameraSize = RemoteSettings.GetFloat("maxCameraSize", this._defaultMaxCameraSize);
+        this.maxCameraSize = RemoteSettings.GetFloat("maxCameraSize", this._defaultMaxCameraSize / this.cameraSizeAdjustment) * this.cameraSizeAdjustment;
     }
 
     void Update()

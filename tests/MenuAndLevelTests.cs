@@ -85,7 +85,8 @@ public class MenuAndLevelTests : GameTest
         Assert.Equal(5f, Level.sourceSpawnTimeout);
         Assert.Equal(15f, Level.sinkSpawnTimeout);
         Run("wait 5");
-        Assert.InRange(Camera.main.orthographicSize, 5.5f, 5.6f);
+        // The remote limit is scaled like the authored one: 5.5 x this screen's 0.9866.
+        Assert.InRange(Camera.main.orthographicSize, 5.42f, 5.5f);
         Assert.True(Logged("[analytics] RemoteSettingsUpdate"));
     }
 }
