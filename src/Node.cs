@@ -83,36 +83,36 @@ public class Node : MonoBehaviour {
                     continue;
                 }
                 
-                var loop = false;
+                var isParallel = false;
                 // This node already links to the hovered one, so a parallel link is rejected.
                 foreach (var inc in hitNode.incoming) {
                     if (inc.start == this) {
-                        loop = true;
+                        isParallel = true;
                         isDragEndInvalid = true;
                         break;
                     }
                 }
-                if (loop) {
+                if (isParallel) {
                     continue;
                 }
                 
-                var multi = false;
+                var closesLoop = false;
                 // A link from the hovered node into this one would close a two-node loop.
                 foreach (var inc in incoming) {
                     foreach (var hitOut in hitNode.outgoing) {
                         if (inc == hitOut) {
                             isDragEndInvalid = true;
-                            multi = true;
+                            closesLoop = true;
                             break;
                         }
                     }
 
-                    if (multi) {
+                    if (closesLoop) {
                         break;
                     }
                 }
 
-                if (multi) {
+                if (closesLoop) {
                     continue;
                 }
                 
@@ -124,7 +124,7 @@ public class Node : MonoBehaviour {
                     var node = queue.Dequeue();
 
                     if (node == hitNode) {
-                        multi = true;
+                        closesLoop = true;
                         isDragEndInvalid = true;
                         break;
                     }
@@ -134,7 +134,7 @@ public class Node : MonoBehaviour {
                     }
                 }
                 
-                if (multi) {
+                if (closesLoop) {
                     continue;
                 }
 
@@ -170,9 +170,8 @@ public class Node : MonoBehaviour {
                 var pos = hitResult.transform.position;
                 pos.z = worldPos.z;
                 dragEdge.lineRenderer.SetPosition(1, pos);
-                var iNode = hitResult.GetComponent<Node>();
                 // end records the target for OnEndDrag and is cleared over empty space.
-                dragEdge.end = iNode;
+                dragEdge.end = hitResult.GetComponent<Node>();
             }
             else {
                 if (dragEdge.lineRenderer != null) {
@@ -272,7 +271,7 @@ public class Node : MonoBehaviour {
             node.incoming.Add(dragEdge);
             node.SetValue(value);
 
-            dragEdge.end = go.GetComponent<Node>();
+            dragEdge.end = node;
         }
         else {
             AudioController.GetInstance().PlayOneShot(AudioController.GetInstance().attachEdgeSound);
