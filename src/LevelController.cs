@@ -207,14 +207,14 @@ public class LevelController : MonoBehaviour
         Vector3 spawnPosition = Vector3.zero;
 
         bool foundPosition = false;
-        int max = 0;
+        int attempts = 0;
 
         float maximumDistanceToOthers = 0f;
 
         // Tries up to 750 random viewport points. It stops at the first point with no collider
         // inside minSpawnDistanceToOthers. Otherwise it keeps the point whose nearest collider is
         // farthest away.
-        while (!foundPosition && max++ < 750)
+        while (!foundPosition && attempts++ < 750)
         {
             // Margins keep nodes off the screen edges: 10% at the sides, 15% at the top and
             // bottom.
@@ -233,22 +233,21 @@ public class LevelController : MonoBehaviour
             }
             else
             {
-                // Despite its name, this becomes the distance to the nearest overlapping collider.
-                var maximumDistance = float.MaxValue;
+                var nearestDistance = float.MaxValue;
                 foreach (var other in others)
                 {
-                    maximumDistance = Mathf.Min(maximumDistance, Vector2.Distance(other.transform.position, worldPoint));
+                    nearestDistance = Mathf.Min(nearestDistance, Vector2.Distance(other.transform.position, worldPoint));
                 }
 
-                if (maximumDistance > maximumDistanceToOthers)
+                if (nearestDistance > maximumDistanceToOthers)
                 {
                     spawnPosition = worldPoint;
-                    maximumDistanceToOthers = maximumDistance;
+                    maximumDistanceToOthers = nearestDistance;
                 }
             }
         }
         
-        if (max >= 500)
+        if (attempts >= 500)
         {
             Debug.LogWarning("Couldn't find source position. Max distance: " + maximumDistanceToOthers);
         }
@@ -259,10 +258,10 @@ public class LevelController : MonoBehaviour
     private int GetNextSinkValue()
     {
         bool found = false;
-        int max = 0;
+        int attempts = 0;
         int nextValue = 0;
 
-        while (!found && max++ < 500)
+        while (!found && attempts++ < 500)
         {
             // The integer overload excludes the upper bound, so sink values range from 4 to 12.
             // Each value is used only once its unlock time, offset by the level start, has passed.
@@ -285,7 +284,7 @@ public class LevelController : MonoBehaviour
             }
         }
 
-        if (max >= 500)
+        if (attempts >= 500)
         {
             Debug.LogWarning("Couldn't find sink value");
         }
@@ -298,8 +297,8 @@ public class LevelController : MonoBehaviour
     private int GetNextSourceValue()
     {
         bool found = false;
-        int max = 0;
-        int i = 0;
+        int attempts = 0;
+        int nextValue = 0;
 
         // A negative source is only used if the roll succeeds, it is unlocked, and the previous
         // source was not also negative. Otherwise the code falls through to a positive value.
@@ -307,27 +306,27 @@ public class LevelController : MonoBehaviour
 
         if (rollForNegativeSource)
         {
-            i = -1;
+            nextValue = -1;
             found = true;
 
             // -1 maps to index 1 of the negative unlock table.
-            float t = Settings.GetInstance().timeOfNegativeSourceUnlocks[i * -1];
+            float t = Settings.GetInstance().timeOfNegativeSourceUnlocks[nextValue * -1];
             t += this.GetComponent<LevelStartController>().levelStartTimeOffset;
 
             float now = Time.timeSinceLevelLoad;
             if (now < t ||
-                (this.sourceValues.Count > 0 && this.sourceValues[this.sourceValues.Count - 1] == i))
+                (this.sourceValues.Count > 0 && this.sourceValues[this.sourceValues.Count - 1] == nextValue))
             {
                 found = false;
             }
         }
 
-        while (!found && max++ < 500)
+        while (!found && attempts++ < 500)
         {
             // Positive source values range from 1 to 5.
-            i = Random.Range(1, 6);
+            nextValue = Random.Range(1, 6);
 
-            float t = Settings.GetInstance().timeOfSourceUnlocks[i];
+            float t = Settings.GetInstance().timeOfSourceUnlocks[nextValue];
             t += this.GetComponent<LevelStartController>().levelStartTimeOffset;
 
             float now = Time.timeSinceLevelLoad;
@@ -337,20 +336,20 @@ public class LevelController : MonoBehaviour
                 found = true;
             }
 
-            if (this.sourceValues.Count > 0 && this.sourceValues[this.sourceValues.Count - 1] == i)
+            if (this.sourceValues.Count > 0 && this.sourceValues[this.sourceValues.Count - 1] == nextValue)
             {
                 found = false;
             }
         }
 
-        if (max >= 500)
+        if (attempts >= 500)
         {
             Debug.LogWarning("Couldn't find source value");
         }
 
-        this.sourceValues.Add(i);
+        this.sourceValues.Add(nextValue);
 
-        return i;
+        return nextValue;
     }
 
     /// <summary>
