@@ -31,8 +31,8 @@ public class SinkNode : MonoBehaviour
 	public ParticleSystem particleSystemRefill ;
 	private LevelController levelController ; 
 	
-	private Tweener circleEffectTween1;
-	private Tweener circleEffectTween2 ; 
+	private Tweener circleEffectFadeTween;
+	private Tweener circleEffectScaleTween ; 
 
 	/// <summary>
 	/// These statics are shared by every sink. Update gathers the lowest energy of the frame, and
@@ -82,7 +82,7 @@ public class SinkNode : MonoBehaviour
 		sliderEnergyLeft . DOFillAmount ( sliderEnergyLeft . fillAmount + refillAmount , 0.1f ) ; 
 		itemsReceivedCount++ ; 
 		// Example: with numItems 10, the fourth item fills the bar to 0.4.
-		sliderItemsReceived . DOFillAmount ( (float) itemsReceivedCount / (float) numItems , 0.1f ) ; 
+		sliderItemsReceived . DOFillAmount ( (float) itemsReceivedCount / numItems , 0.1f ) ; 
 		// Flashes the refill color quickly, then fades back to the normal color over 3 s.
 		sliderEnergyLeft . DOColor ( sliderEnergyRefillColor , 0.2f )
 						 . OnComplete ( () => sliderEnergyLeft . DOColor ( sliderEnergyColor , 3f ) ) ; 
@@ -122,8 +122,8 @@ public class SinkNode : MonoBehaviour
     			StartCoroutine ( levelController . HandleGameOver ( ) ) ;
     			// Stops the pulse from looping. Kill with complete set to true then jumps the
     			// tweens on the sprite to their end state.
-    			circleEffectTween1 . SetLoops ( 1 ) ; 
-    			circleEffectTween2 . SetLoops ( 1 ) ; 
+    			circleEffectFadeTween . SetLoops ( 1 ) ; 
+    			circleEffectScaleTween . SetLoops ( 1 ) ; 
     			DOTween . Kill ( circleEffect , true ) ;
     		}
     	}
@@ -157,27 +157,27 @@ public class SinkNode : MonoBehaviour
 			Color color = circleEffect . color ; 
 			color . a = 1f ; 
 			circleEffect . color = color ;
-			float n = 1.5f ; 
+			float ringPeriod = 1.5f ; 
 			// The ring fades out while growing from zero to 3x, every 1.5 s on scaled time.
-			circleEffectTween1 = circleEffect . DOFade ( 0f , n )
+			circleEffectFadeTween = circleEffect . DOFade ( 0f , ringPeriod )
 								 . SetUpdate ( false )
 								 . SetLoops ( -1 ) ; 
-			circleEffectTween2 = circleEffect . transform . DOScale ( Vector3 . zero , n )
+			circleEffectScaleTween = circleEffect . transform . DOScale ( Vector3 . zero , ringPeriod )
 												. From ( )
 												. SetUpdate ( false )
 							 					. SetEase ( Ease . OutExpo )
 												. SetLoops ( -1 ) ;
 			// After each ring cycle the alarm sounds and both tweens speed up. timeScale goes from
 			// 1 at the threshold to 3 at zero, e.g. energy 0.165 with a threshold of 0.33 gives 2.
-			circleEffectTween2 . OnStepComplete ( () => 
+			circleEffectScaleTween . OnStepComplete ( () => 
 			{
 				AudioController . GetInstance ( ) . PlayOneShot ( AudioController . GetInstance ( ) . alarmSound ) ;
 				if ( !gameOver ) { Utils . Haptic (HapticTypes . Warning) ; }
 
-				float mui = ( lowPowerAlertThreshold - sliderEnergyLeft . fillAmount ) / lowPowerAlertThreshold ; 
-				circleEffectTween1 . timeScale = Mathf . Lerp ( 1f , 3f , mui ) ; 
-				circleEffectTween2 . timeScale = circleEffectTween1 . timeScale ; 
-			} ) ;  ;
+				float alarmProgress = ( lowPowerAlertThreshold - sliderEnergyLeft . fillAmount ) / lowPowerAlertThreshold ; 
+				circleEffectFadeTween . timeScale = Mathf . Lerp ( 1f , 3f , alarmProgress ) ; 
+				circleEffectScaleTween . timeScale = circleEffectFadeTween . timeScale ; 
+			} ) ;
 
 			// OnStepComplete only fires after the first cycle, so the first alarm is played here.
 			AudioController . GetInstance ( ) . PlayOneShot ( AudioController . GetInstance ( ) . alarmSound ) ;
@@ -211,10 +211,10 @@ public class SinkNode : MonoBehaviour
     	{
     		// Tint strength is 0 at the threshold and 1 at energy 0.1 or below. It is capped at
     		// 20% of electricityColor.
-    		float n = 1f - Mathf . InverseLerp ( 0.1f , lowPowerAlertThreshold , minSliderValue ) ; 
+    		float tintStrength = 1f - Mathf . InverseLerp ( 0.1f , lowPowerAlertThreshold , minSliderValue ) ; 
     		Color bgColor1 = Settings . GetInstance ( ) . almostWhiteColor ; 
     		Color bgColor2 = Settings . GetInstance ( ) . electricityColor ; 
-    		Camera . main . backgroundColor = Color . Lerp ( bgColor1 , bgColor2 , n * 0.2f ) ; 
+    		Camera . main . backgroundColor = Color . Lerp ( bgColor1 , bgColor2 , tintStrength * 0.2f ) ; 
     	}
     	else if ( prevMinSliderValue < lowPowerAlertThreshold )
     	{
