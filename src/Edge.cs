@@ -40,9 +40,9 @@ public class Edge : MonoBehaviour {
 		connectors [0].transform.position = start.transform.position + 
 			(end.transform.position - start.transform.position).normalized * ConnectorOffset * startOffset;
 		connectors [0].SetActive (true);
-		Vector3 o = connectors [0].transform.localScale;
+		Vector3 connectorScale = connectors [0].transform.localScale;
 		connectors [0].transform.localScale = Vector3.zero;
-		connectors [0].transform.DOScale (o, 0.2f);
+		connectors [0].transform.DOScale (connectorScale, 0.2f);
 
 		if (end.GetComponent<SinkNode> () != null) {
 			endOffset = 1.9f;
@@ -53,7 +53,7 @@ public class Edge : MonoBehaviour {
 		connectors [1].SetActive (true);
 		connectors [1].transform.localScale = Vector3.zero;
 		// Uses the first connector's original scale as the target for both connectors.
-		connectors [1].transform.DOScale (o, 0.2f);
+		connectors [1].transform.DOScale (connectorScale, 0.2f);
 	}
 	
 	/// <summary>
