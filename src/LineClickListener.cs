@@ -77,14 +77,13 @@ public class LineClickListener : MonoBehaviour {
                 if (distToLine < Supernode.Settings.GetInstance().maxDistToLineDelete) {
                     
                     if (distToLine < closestDist) {
-                        // This holds the whole link length. The test below keeps only projections
-                        // lying between the nodes, e.g. (5,0) is 5 from A on a 4-long link and is
-                        // rejected.
-                        var distToMidpoint = Vector3.Distance(nodeA, nodeB);
+                        // Only projections lying between the nodes are kept, e.g. (5,0) is 5 from A
+                        // on a 4-long link and is rejected.
+                        var linkLength = Vector3.Distance(nodeA, nodeB);
                         var distAToProjected = Vector3.Distance(nodeA, projectedPoint);
                         var distBToProjected = Vector3.Distance(nodeB, projectedPoint);
                         
-                        if (distAToProjected < distToMidpoint && distBToProjected < distToMidpoint) {
+                        if (distAToProjected < linkLength && distBToProjected < linkLength) {
                             closestDist = distToLine;
                             closestEdge = edge;
                             closestPoint = projectedPoint;
@@ -108,8 +107,8 @@ public class LineClickListener : MonoBehaviour {
                         continue;
                     }
                     
-                    foreach (var end in edge.end.outgoing) {
-                        queue.Enqueue(end);
+                    foreach (var outEdge in edge.end.outgoing) {
+                        queue.Enqueue(outEdge);
                     }
                     
                     nodes.Add(edge.end);
