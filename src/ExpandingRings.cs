@@ -21,10 +21,10 @@ public class ExpandingRings : MonoBehaviour {
 
 			// A ring is dropped once faded out or grown past three orthographic half-heights,
 			// scaled by aspect on x.
-			float initialRadius = Camera.main.orthographicSize * 3;
-			float initialRadiusX = initialRadius * Screen.width / Screen.height;
+			float maxRadius = Camera.main.orthographicSize * 3;
+			float maxRadiusX = maxRadius * Screen.width / Screen.height;
 
-			if (ring.startColor.a <= 0 || _positionsBuffer [2].x > initialRadiusX || _positionsBuffer [3].y > initialRadius) {
+			if (ring.startColor.a <= 0 || _positionsBuffer [2].x > maxRadiusX || _positionsBuffer [3].y > maxRadius) {
 				_rings.RemoveAt (i);
 				DeleteRing (ring);
 				continue;
