@@ -23,14 +23,14 @@ public class GameConfigurationController : MonoBehaviour {
 
 	void Awake () {
 		// Screens larger than the threshold default to landscape on first launch.
-		bool showsOnlySmallScreens = DeviceDiagonalSizeInInches () > MaxDeviceDiagonalForPortraitMode;
+		bool isLargeScreen = DeviceDiagonalSizeInInches () > MaxDeviceDiagonalForPortraitMode;
 
 		if (!PlayerPrefs.HasKey (ORIENTATION_LANDSCAPE_KEY)) {
-			Screen.orientation = showsOnlySmallScreens ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
+			Screen.orientation = isLargeScreen ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
 			PlayerPrefs.SetInt (ORIENTATION_LANDSCAPE_KEY, Screen.orientation == ScreenOrientation.LandscapeLeft ? 1 : 0);
 		} else {
 			// The stored value always exists here, so the fallback is never used.
-			bool isOrientationLandscape = PlayerPrefs.GetInt (ORIENTATION_LANDSCAPE_KEY, showsOnlySmallScreens ? 1 : 0) == 1;
+			bool isOrientationLandscape = PlayerPrefs.GetInt (ORIENTATION_LANDSCAPE_KEY, isLargeScreen ? 1 : 0) == 1;
 			SetOrientationLandscape (isOrientationLandscape);
 		}
 
@@ -43,11 +43,11 @@ public class GameConfigurationController : MonoBehaviour {
 
 	public virtual bool IsOrientationLandscape () {
 		// Defaults to landscape when no value has been stored.
-		return PlayerPrefs.GetInt (ORIENTATION_LANDSCAPE_KEY, 1) == 1 ? true : false;
+		return PlayerPrefs.GetInt (ORIENTATION_LANDSCAPE_KEY, 1) == 1;
 	}
 
 	public virtual bool IsAudioOn () {
-		return PlayerPrefs.GetInt (AUDIO_ON_KEY, 1) == 1 ? true : false;
+		return PlayerPrefs.GetInt (AUDIO_ON_KEY, 1) == 1;
 	}
 
 	public virtual void SetOrientationLandscape (bool setToLandscape) {
