@@ -35,6 +35,6 @@ public class LeaderboardsButton : MonoBehaviour
 
     private void ShowLeaderboardsUI()
     {
-        LeaderboardsManager.ShowLeaderbords();
+        LeaderboardsManager.ShowLeaderboards();
     }
 }

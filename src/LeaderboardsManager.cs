@@ -41,10 +41,10 @@ public class LeaderboardsManager : MonoBehaviour
 
     public virtual void ShowLeaderboardUI()
     {
-        ShowLeaderbords();
+        ShowLeaderboards();
     }
 
-    public static void ShowLeaderbords()
+    public static void ShowLeaderboards()
     {
         AnalyticsGateway.ReportEvent("Showing leaderboards");
 
