@@ -6,19 +6,19 @@ public class GameSpeedController : MonoBehaviour {
 	public virtual void SetSpeedNormal () {
 		// Time scale is tweened with unscaled updates, otherwise changing it would change the
 		// tween's own speed.
-		DG.Tweening.DOTween.To (()=> Time.timeScale, x=> Time.timeScale = x, 1, 0.4f).SetUpdate (true).SetEase (Ease.OutBack);
+		DOTween.To (()=> Time.timeScale, x=> Time.timeScale = x, 1, 0.4f).SetUpdate (true).SetEase (Ease.OutBack);
 	}
 
 	public virtual void SetSpeedX2 (bool value) {
 		if (value)
-			DG.Tweening.DOTween.To (()=> Time.timeScale, x=> Time.timeScale = x, 2, 0.4f).SetUpdate (true).SetEase (Ease.OutBack);
+			DOTween.To (()=> Time.timeScale, x=> Time.timeScale = x, 2, 0.4f).SetUpdate (true).SetEase (Ease.OutBack);
 		else
 			SetSpeedNormal ();
 	}
 
 	public virtual void SetSpeedX4 (bool value) {
 		if (value)
-			DG.Tweening.DOTween.To (()=> Time.timeScale, x=> Time.timeScale = x, 4, 0.4f).SetUpdate (true).SetEase (Ease.OutBack);
+			DOTween.To (()=> Time.timeScale, x=> Time.timeScale = x, 4, 0.4f).SetUpdate (true).SetEase (Ease.OutBack);
 		else
 			SetSpeedNormal ();
 	}
