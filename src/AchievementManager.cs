@@ -92,7 +92,7 @@ public class AchievementManager : MonoBehaviour
         
         // Progress is clamped to 1 and turned into a percent rounded up, so 0.751 becomes 76 and
         // 1.5 becomes 100.
-        double value = Mathf.Ceil((Mathf.Min(progress, 1)) * 100);
+        double value = Mathf.Ceil(Mathf.Min(progress, 1) * 100);
         
         Social.ReportProgress(name, value, result => {
             Debug.Log(result ? "Reported achievement" : "Failed to report achievement");
