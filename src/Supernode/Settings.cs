@@ -61,7 +61,7 @@ namespace Supernode
 
             // Clamps value - 1 into the palette: value 1 gives index 0, zero or negative values
             // also give 0, and values past the end reuse the last color.
-            int index = Mathf.Max(0, Mathf.Min(value - 1, GetInstance().palette.Length - 1));
+            int index = Mathf.Max(0, Mathf.Min(value - 1, palette.Length - 1));
             return palette[index];
         }
 
